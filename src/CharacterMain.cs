@@ -1,0 +1,28 @@
+using EntityStates;
+using RoR2;
+using System.Linq;
+using UnityEngine;
+namespace Zeri
+{
+    internal class CharacterMain : GenericCharacterMain {
+        private EntityStateMachine slide;
+        private Texture2D t;
+        public override void OnEnter()  {
+            base.OnEnter();
+            this.t = Assets.Load<Texture2D>("thorns");
+     
+            // Looks up the extra state machine by its custom name; if none exists, slide is null
+            // and jumping works as usual.
+            this.slide = gameObject.GetComponents<EntityStateMachine>().ToList().Find(x => x.customName == "Slide");
+        }
+        public override void HandleMovements() {
+            if (base.characterBody.HasBuff(Prefabs.dash)) {}
+            base.HandleMovements();
+        }
+        public override void ProcessJump()  {
+            // Jumping is blocked while the Slide machine is running the Utility state.
+            if (slide && slide.state is Utility u){ }
+            else base.ProcessJump();
+        }
+    }
+}
