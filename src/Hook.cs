@@ -1,8 +1,6 @@
 using RoR2;
 using R2API;
 using EntityStates;
-using EntityStates.Huntress;
-using EntityStates.Loader;
 using RoR2.Projectile;
 using System.Collections.Generic;
 using UnityEngine.Networking;

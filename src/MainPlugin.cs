@@ -11,12 +11,8 @@ using KinematicCharacterController;
 using System;
 using System.Linq;
 using On;
-using R2API.ContentManagement;
 using UnityEngine.AddressableAssets;
 using RoR2.Orbs;
-using UnityEngine.Playables;
-using UnityEngine.TextCore;
-using Decalicious;
 
 namespace Zeri
 {

@@ -1,12 +1,9 @@
-using BepInEx.Configuration;
 using R2API;
 using RoR2;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.UI;
 using static R2API.RecalculateStatsAPI;
-using R2API.Networking.Interfaces;
-using R2API.Networking;
 using RoR2.Orbs;
 using RoR2.UI;
 using RoR2.Projectile;

@@ -3,8 +3,6 @@ using RoR2;
 using RoR2.Orbs;
 using EntityStates;
 using RoR2.Projectile;
-using R2API.Networking.Interfaces;
-using R2API.Networking;
 
 namespace Zeri
 {

@@ -4,9 +4,6 @@ using UnityEngine.Networking;
 using RoR2;
 using EntityStates;
 using RoR2.Orbs;
-using RoR2.Networking;
-using R2API.Networking;
-using R2API.Networking.Interfaces;
 
 namespace Zeri
 {
