@@ -15,6 +15,7 @@ namespace Zeri
         private float endDuration;
         private float fireStopwatch;
         private float shotCount = 7;
+        private int shotsFired;
         private float fireTime = 0.7f;
         private float damageCoefficient;
         private ParticleSystem particles;
@@ -48,9 +49,10 @@ namespace Zeri
                 fireStopwatch += UnityEngine.Time.fixedDeltaTime;
             }
             // Shots are evenly spread over the first 70% of the window: at 7 shots and 0.55 s, one
-            // every 0.055 s.
-            if (fireStopwatch >= duration*fireTime/shotCount) {
+            // every 0.055 s, and no more than shotCount of them.
+            if (fireStopwatch >= duration*fireTime/shotCount && shotsFired < shotCount) {
                 fireStopwatch = 0;
+                shotsFired++;
                 Fire();
             }
            if (fixedAge >= duration+endDuration && base.isAuthority) {

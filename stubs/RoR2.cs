@@ -269,7 +269,7 @@ namespace RoR2
     public class RootMotionAccumulator : MonoBehaviour { }
 
     // Moves the body by its walk input, velocity and root motion each fixed step, with gravity
-    // and a floor under the feet at y = 0.
+    // and a floor under the feet: terrain below them, else y = 0.
     public class CharacterMotor : MonoBehaviour, KinematicCharacterController.ICharacterController
     {
         internal const float halfHeight = 0.9f, gravity = 30f;
@@ -287,7 +287,8 @@ namespace RoR2
             if (!isGrounded) velocity.y -= gravity * Time.fixedDeltaTime;
             transform.position += (moveDirection * body.moveSpeed + velocity) * Time.fixedDeltaTime + rootMotion;
             rootMotion = Vector3.zero;
-            float foot = body.footPosition.y;
+            float floor = Physics.Raycast(new Ray(body.footPosition + Vector3.up * 0.5f, Vector3.down), out RaycastHit ground, 1e4f, LayerIndex.world.mask) ? Mathf.Max(0, ground.point.y) : 0;
+            float foot = body.footPosition.y - floor;
             isGrounded = foot <= 1e-4f && velocity.y <= 0;
             if (isGrounded)
             {

@@ -332,7 +332,11 @@ namespace RoR2.Orbs
         public Transform targetTransform;
         float age;
 
-        void Start() { startPosition = transform.position; }
+        void Start()
+        {
+            startPosition = transform.position;
+            Debug.Log($"effect {name} from {startPosition}{(targetTransform ? " to " + targetTransform.position : "")}");
+        }
         void Update()
         {
             age += Time.deltaTime;

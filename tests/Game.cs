@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using RoR2;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
@@ -17,20 +18,30 @@ namespace Zeri.Tests
     internal class Game : IDisposable
     {
         static bool loaded;
+        public static readonly List<(HealthComponent victim, DamageInfo hit)> hits = new List<(HealthComponent, DamageInfo)>();
         readonly List<GameObject> spawned = new List<GameObject>();
         readonly HashSet<string> held = new HashSet<string>();
         public readonly GameObject player;
 
         public static void Load()
         {
-            if (!loaded) new GameObject("BepInEx_Manager").AddComponent<MainPlugin>();
+            if (loaded) return;
+            new GameObject("BepInEx_Manager").AddComponent<MainPlugin>();
+            // Outermost, so each hit is seen as it was dealt.
+            On.RoR2.HealthComponent.TakeDamage += (orig, self, damageInfo) =>
+            {
+                hits.Add((self, damageInfo));
+                orig(self, damageInfo);
+            };
             loaded = true;
         }
 
         public Game()
         {
             Load();
+            hits.Clear();
             player = Spawn(MainPlugin.characterPrefab, Vector3.zero, TeamIndex.Player);
+            Hud();
             Body.baseCrit = 0;
             Body.RecalculateStats();
             Step();
@@ -75,6 +86,8 @@ namespace Zeri.Tests
             spawned.Add(hud);
             return hud;
         }
+
+        public float[] Damage(HealthComponent victim) => hits.Where(h => h.victim == victim).Select(h => h.hit.damage * (h.hit.crit ? 2 : 1)).ToArray();
 
         public void Hold(string button, bool down)
         {
