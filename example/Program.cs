@@ -104,9 +104,11 @@ static class Program
         var buffs = BuffCatalog.buffDefs.Where(character.HasBuff).Select(b => $"{b.name} x{character.GetBuffCount(b)}");
         Console.WriteLine($"buffs: {(buffs.Any() ? string.Join(", ", buffs) : "none")}");
         Console.WriteLine($"move speed {character.moveSpeed:0.##}, attack speed {character.attackSpeed:0.##}");
-        Console.WriteLine($"charge: {player.GetComponent<ZeriBehaviour>().currentChargeValue * 100:0}%");
+        Console.WriteLine($"charge: {player.GetComponent<ZeriBehaviour>().currentChargeValue * 100:0.#}%");
         Transform bar = hud.GetComponentsInChildren<Transform>(true).FirstOrDefault(t => t.name == "ChargeBar");
         Console.WriteLine($"HUD charge: {(bar ? bar.GetComponentsInChildren<TextMeshProUGUI>().First(t => t.name == "CurrentHealthText").text : "no bar")}");
-        Console.WriteLine($"primary: {Language.GetString(player.GetComponent<SkillLocator>().primary.skillNameToken)}");
+        GenericSkill primary = player.GetComponent<SkillLocator>().primary;
+        Console.WriteLine($"primary: {Language.GetString(primary.skillNameToken)} (icon {primary.defaultSkillDef.icon.name})");
+        Console.WriteLine($"skate sparks: {(character.modelLocator.modelTransform.GetComponent<SkateSparks>().enabled ? "on" : "off")}");
     }
 }

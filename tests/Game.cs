@@ -21,7 +21,7 @@ namespace Zeri.Tests
         public static readonly List<(HealthComponent victim, DamageInfo hit)> hits = new List<(HealthComponent, DamageInfo)>();
         readonly List<GameObject> spawned = new List<GameObject>();
         readonly HashSet<string> held = new HashSet<string>();
-        public readonly GameObject player;
+        public readonly GameObject player, hud;
 
         public static void Load()
         {
@@ -41,7 +41,7 @@ namespace Zeri.Tests
             Load();
             hits.Clear();
             player = Spawn(MainPlugin.characterPrefab, Vector3.zero, TeamIndex.Player);
-            Hud();
+            hud = Hud();
             Body.baseCrit = 0;
             Body.RecalculateStats();
             Step();
