@@ -88,7 +88,7 @@ namespace Zeri
                 radius = hasUlt? 0.17f : 0.12f,
                 procCoefficient = (1f/shotCount),
                 smartCollision = true,
-                damageType = base.characterBody.HasBuff(Prefabs.ult) ? DamageType.Shock5s : DamageType.Generic,
+                damageType = base.characterBody.HasBuff(Prefabs.ult) ? DamageType.IgniteOnHit : DamageType.Generic,
             }.Fire();
             }}
         }

@@ -65,7 +65,7 @@ namespace Zeri
             zap2.procChainMask = default(ProcChainMask);
             zap2.procCoefficient = 1f;
             zap2.damageColorIndex = DamageColorIndex.WeakPoint;
-            zap2.damageType = DamageType.Shock5s | DamageType.WeakPointHit;
+            zap2.damageType = DamageType.IgniteOnHit | DamageType.BypassBlock;
             zap2.range = 20;
             zap2.target =target;
             OrbManager.instance.AddOrb(zap2);
