@@ -107,12 +107,9 @@ namespace RoR2
         public SkillLocator skillLocator { get; private set; }
         public ModelLocator modelLocator { get; private set; }
         public TeamComponent teamComponent { get; private set; }
-        public CharacterMotor characterMotor { get; private set; }
         public Inventory inventory { get; private set; }
-        public CharacterMaster master => null;
         public bool hasEffectiveAuthority => Util.HasEffectiveAuthority(gameObject);
         public bool isSprinting { get => sprinting; set { sprinting = value; RecalculateStats(); } }
-        public Vector3 corePosition => transform.position;
         public Vector3 footPosition => transform.position + Vector3.down * CharacterMotor.halfHeight;
         public Vector3 aimOrigin => aimOriginTransform ? aimOriginTransform.position : transform.position;
 
@@ -123,7 +120,6 @@ namespace RoR2
             skillLocator = GetComponent<SkillLocator>();
             modelLocator = GetComponent<ModelLocator>();
             teamComponent = GetComponent<TeamComponent>();
-            characterMotor = GetComponent<CharacterMotor>();
             inventory = GetComponent<Inventory>();
             RecalculateStats();
         }

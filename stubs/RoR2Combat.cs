@@ -115,7 +115,7 @@ namespace RoR2
     {
         public Vector3 origin, start;
         public Quaternion rotation = Quaternion.identity;
-        public float scale = 1f, genericFloat;
+        public float scale = 1f;
     }
 
     public class EffectComponent : MonoBehaviour
@@ -358,7 +358,7 @@ namespace RoR2.Projectile
         public GameObject projectilePrefab, owner, target;
         public Vector3 position;
         public Quaternion rotation;
-        public float damage, force, speedOverride, fuseOverride;
+        public float damage, force, speedOverride;
         public bool crit, useSpeedOverride, useFuseOverride;
         public DamageColorIndex damageColorIndex;
         public DamageType? damageTypeOverride;

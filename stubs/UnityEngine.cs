@@ -265,7 +265,6 @@ namespace UnityEngine
             get => enabledSelf;
             set { enabledSelf = value; (this as MonoBehaviour)?.Refresh(); }
         }
-        public bool isActiveAndEnabled => enabled && gameObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -300,10 +299,8 @@ namespace UnityEngine
             if (worldPositionStays) { position = pos; rotation = rot; }
             if (gameObject != null && !gameObject.destroyed) GameObject.Refresh(gameObject);
         }
-        public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
         public Transform Find(string childName) => children.FirstOrDefault(c => c.name == childName);
-        public Transform root => parentTransform ? parentTransform.root : this;
 
         public Vector3 position
         {
@@ -316,8 +313,6 @@ namespace UnityEngine
             set => localRotation = parentTransform ? Quaternion.Inverse(parentTransform.rotation) * value : value;
         }
         public Vector3 forward => rotation * Vector3.forward;
-        public Vector3 up => rotation * Vector3.up;
-        public Vector3 right => rotation * Vector3.right;
         public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(localScale, p);
         public Vector3 InverseTransformPoint(Vector3 p)
         {
@@ -382,7 +377,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Console.WriteLine(message);
-        public static void LogWarning(object message) => Console.WriteLine("Warning: " + message);
         public static void LogError(object message) => Console.Error.WriteLine("Error: " + message);
         public static void LogException(Exception e) => Console.Error.WriteLine("Exception: " + e);
     }

@@ -7,19 +7,22 @@ namespace Zeri.Tests
 {
     public class HookTests
     {
-        [Fact]
-        public void OverchargedBurstFireRoundsChainToFourMoreEnemiesAndStackHypercharged()
+        [Theory]
+        [InlineData(0, 4)]
+        [InlineData(1, 6)]
+        public void OverchargedBurstFireRoundsChainOnAndStackHypercharged(int magazines, int chained)
         {
             using var game = new Game();
             HealthComponent hit = game.Enemy(new Vector3(0, 0, 10));
-            HealthComponent[] others = Enumerable.Range(1, 5).Select(i => game.Enemy(new Vector3(3 * i, 0, 10))).ToArray();
+            HealthComponent[] others = Enumerable.Range(1, chained + 1).Select(i => game.Enemy(new Vector3(3 * i, 0, 10))).ToArray();
+            game.Body.inventory.GiveItem(DLC1Content.Items.EquipmentMagazineVoid, magazines);
             game.Body.AddTimedBuff(Prefabs.ult, 8);
             game.Press("primary");
             game.Run(1);
             Assert.Equal(3, game.Damage(hit).Length);
-            foreach (HealthComponent chained in others.Take(4))
-                Assert.All(game.Damage(chained), d => Assert.Equal(11.2f / 3, d, 3));
-            Assert.Equal(new[] { 3, 3, 3, 3, 0 }, others.Select(o => game.Damage(o).Length));
+            foreach (HealthComponent other in others.Take(chained))
+                Assert.All(game.Damage(other), d => Assert.Equal(11.2f / (chained - 1), d, 3));
+            Assert.Equal(Enumerable.Repeat(3, chained).Append(0), others.Select(o => game.Damage(o).Length));
             Assert.Equal(3, game.Body.GetBuffCount(Prefabs.haste));
         }
 
