@@ -53,6 +53,7 @@ namespace Zeri
                 }
                 direction = Vector3.ProjectOnPlane(dashDirection, hit.normal).normalized;
             }
+            // No falling while the dash lasts, so a climb is not pulled back down.
             if (characterMotor.velocity.y < 0) characterMotor.velocity.y = 0;
             characterMotor.rootMotion += direction * speed * Time.fixedDeltaTime;
         }
