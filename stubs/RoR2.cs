@@ -68,7 +68,7 @@ namespace RoR2
     public class TeamComponent : MonoBehaviour
     {
         public TeamIndex teamIndex = TeamIndex.None;
-        public static TeamIndex GetObjectTeam(GameObject go) => go && go.GetComponent<TeamComponent>() ? go.GetComponent<TeamComponent>().teamIndex : TeamIndex.None;
+        public static TeamIndex GetObjectTeam(GameObject go) => go && go.GetComponent<TeamComponent>() is TeamComponent team && team ? team.teamIndex : TeamIndex.None;
     }
 
     public class CharacterBody : MonoBehaviour
@@ -304,7 +304,7 @@ namespace RoR2
         }
         public ButtonState skill1, skill2, skill3, skill4, jump, sprint;
         public Vector3 moveVector, aimDirection = Vector3.forward;
-        public Vector3 aimOrigin => GetComponent<CharacterBody>() ? GetComponent<CharacterBody>().aimOrigin : transform.position;
+        public Vector3 aimOrigin => GetComponent<CharacterBody>() is CharacterBody body && body ? body.aimOrigin : transform.position;
         public Ray GetAimRay() => new Ray(aimOrigin, aimDirection);
     }
 
