@@ -55,7 +55,7 @@ namespace Zeri
 
             // Chained hits carry the Rings proc, which stops a death-damage hit from starting
             // another chain.
-            if ((!!damageInfo.attacker && !!damageInfo.attacker.GetComponent<ZeriBehaviour>() && executeDMGType) || (deathDamage && !damageInfo.procChainMask.HasProc(ProcType.Rings)))
+            if ((!!damageInfo.attacker && !!damageInfo.attacker.GetComponent<ZeriBehaviour>() && executeDMGType) || (deathDamage && !!damageInfo.attacker && !damageInfo.procChainMask.HasProc(ProcType.Rings)))
             {
                 damageInfo.damageType &= ~DamageType.IgniteOnHit;
 

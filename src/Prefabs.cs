@@ -133,7 +133,7 @@ namespace Zeri
             sheet.frameOverTime = new ParticleSystem.MinMaxCurve(1);
             // With a 2x2 sheet in single-row random mode, each particle starts on frame 0 to 2 of
             // its row.
-            sheet.startFrame = new ParticleSystem.MinMaxCurve {mode=ParticleSystemCurveMode.Constant, constantMin=0, constantMax=2};
+            sheet.startFrame = new ParticleSystem.MinMaxCurve {mode=ParticleSystemCurveMode.TwoConstants, constantMin=0, constantMax=2};
             // The copy inherits the petal settings above, so only lifetime, size, material and
             // sheet layout are changed on it.
             var ooze = GameObject.Instantiate(lasers[1].gameObject, lasers[1].transform.parent);

@@ -42,6 +42,7 @@ namespace Zeri
         public float currentChargeValue => chargeValue;
 
         public float passiveChargeTime = 12f;
+        private int chargeFrame = -1;
 
         public void AddCharge(float value)
         {
@@ -120,7 +121,7 @@ namespace Zeri
                 {
                     animator = body.modelLocator.modelTransform.GetComponent<Animator>();
                 }
-                else
+                else if (animator)
                 {
                     bool hasBuff = body.HasBuff(Prefabs.ult);
                     animator.SetFloat("ultSpeed", hasBuff ? 1 : 0);
@@ -150,10 +151,11 @@ namespace Zeri
                     indicator.active = skillLocator.primary.skillDef == zap;
                 }
 
-                // Charge builds while moving or dashing: at passiveChargeTime 12, a full meter
-                // takes 12 seconds of movement.
-                if (dashing || (body.inputBank.moveVector != Vector3.zero && body.moveSpeed > Mathf.Epsilon)) 
+                // Charge builds while moving or dashing, once a frame however many HUDs update: at
+                // passiveChargeTime 12, a full meter takes 12 seconds of movement.
+                if (chargeFrame != Time.frameCount && (dashing || (body.inputBank.moveVector != Vector3.zero && body.moveSpeed > Mathf.Epsilon))) 
                 {
+                    chargeFrame = Time.frameCount;
                     AddCharge(maxChargeValue / passiveChargeTime * Time.deltaTime);
                 }
             }

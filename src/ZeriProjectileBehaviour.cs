@@ -27,8 +27,8 @@ namespace Zeri
             {
                 float distance = 180f;
 
-                // Assumes the projectile always has an owner with a CharacterBody.
-                CharacterBody attacker = projectileController.owner.GetComponent<CharacterBody>();
+                // An owner that has died or gone leaves no attacker: no bullet, only the tracer.
+                CharacterBody attacker = projectileController.owner ? projectileController.owner.GetComponent<CharacterBody>() : null;
                 // Only the authoritative client fires the bullet; otherwise each peer would deal
                 // damage.
                 if (attacker && attacker.hasEffectiveAuthority)

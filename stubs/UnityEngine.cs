@@ -322,6 +322,7 @@ namespace UnityEngine
         internal static bool inFixedStep;
         internal static float frameDeltaTime = 1f / 60f;
         public static float time { get; internal set; }
+        public static int frameCount { get; internal set; }
         public static float fixedTime { get; internal set; }
         public static float fixedDeltaTime { get; set; } = 1f / 60f;
         public static float deltaTime => inFixedStep ? fixedDeltaTime : frameDeltaTime;
@@ -361,6 +362,7 @@ namespace UnityEngine
             foreach (MonoBehaviour mb in Running()) if (mb.isOn && mb.started) Send(mb, "FixedUpdate");
             Time.inFixedStep = false;
             Time.time += Time.frameDeltaTime;
+            Time.frameCount++;
             foreach (MonoBehaviour mb in Running()) if (mb.isOn && mb.started) Send(mb, "Update");
         }
 

@@ -32,6 +32,17 @@ namespace Zeri.Tests
         }
 
         [Fact]
+        public void ChargeBuildsWhileTheBodyHasNoModelYet()
+        {
+            using var game = new Game();
+            GameObject other = game.Spawn(MainPlugin.characterPrefab, new Vector3(5, 0, 0), TeamIndex.Player);
+            other.GetComponent<ModelLocator>().modelTransform = null;
+            other.GetComponent<InputBankTest>().moveVector = Vector3.right;
+            game.Run(1.2f);
+            Assert.Equal(0.1f, other.GetComponent<ZeriBehaviour>().currentChargeValue, 2);
+        }
+
+        [Fact]
         public void ChargeStopsAtFullWithOneGainSoundAndZapSpendsItAll()
         {
             using var game = new Game();
