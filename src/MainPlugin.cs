@@ -62,11 +62,11 @@ namespace Zeri
         }
         internal static void CreatePrefab()
 		{
-			GameObject gameObject2 = Prefabs.Load<GameObject>("RoR2/Base/Commando/CommandoBody.prefab");
+			GameObject commandoBody = Prefabs.Load<GameObject>("RoR2/Base/Commando/CommandoBody.prefab");
 			// The body is cloned from the stock Commando body so every component the game expects
 			// is already present, and the code below only reconfigures them. The last argument
 			// registers the clone for networking, which a spawnable player body needs.
-			MainPlugin.characterPrefab = PrefabAPI.InstantiateClone(gameObject2, "ZeriBody", true);
+			MainPlugin.characterPrefab = PrefabAPI.InstantiateClone(commandoBody, "ZeriBody", true);
             MainPlugin.characterPrefab.AddComponent<ZeriBehaviour>();
 			// Lets the owning client drive the body's movement instead of waiting on the server.
 			MainPlugin.characterPrefab.GetComponent<NetworkIdentity>().localPlayerAuthority = true;
@@ -105,25 +105,24 @@ namespace Zeri
             // Copied after the trail and material are set so the left foot gets the same
             // TrailRenderer and shared scrolling material. The rotation mirrors the right foot's X
             // angle, -90 to 90.
-            GameObject skatingR = UnityEngine.Object.Instantiate(skateParticles);
-            skatingR.transform.SetParent(childLocator.FindChild("foot.l"));
-            skatingR.transform.localPosition = Vector3.right * 0.1f;
-            skatingR.transform.localRotation = Quaternion.Euler(90f, 90f, 0f);
+            GameObject skatingL = UnityEngine.Object.Instantiate(skateParticles);
+            skatingL.transform.SetParent(childLocator.FindChild("foot.l"));
+            skatingL.transform.localPosition = Vector3.right * 0.1f;
+            skatingL.transform.localRotation = Quaternion.Euler(90f, 90f, 0f);
             // SkateSparks scales particle emission with movement stress; emission starts at a
             // stress of 4 and stress is capped at 16.
-            SkateSparks spratleParticularSystem = zeri.AddComponent<SkateSparks>();
-            spratleParticularSystem.maxStress = 16f;
-            spratleParticularSystem.minStressForEmission = 4f;
-            spratleParticularSystem.overspeedStressCoefficient = 40f;
-            spratleParticularSystem.accelerationStressCoefficient = 8f;
-            spratleParticularSystem.perpendicularTravelStressCoefficient = 22f;
-            spratleParticularSystem.maxEmissionRate = 400f;
-            spratleParticularSystem.landingStress = 4;
+            SkateSparks skateSparks = zeri.AddComponent<SkateSparks>();
+            skateSparks.maxStress = 16f;
+            skateSparks.minStressForEmission = 4f;
+            skateSparks.overspeedStressCoefficient = 40f;
+            skateSparks.accelerationStressCoefficient = 8f;
+            skateSparks.perpendicularTravelStressCoefficient = 22f;
+            skateSparks.maxEmissionRate = 400f;
+            skateSparks.landingStress = 4;
             // The right foot's system is stored as rightParticleSystem and the copy on foot.l as
-            // leftParticleSystem, so each field matches its foot despite the variable name
-            // skatingR.
-            spratleParticularSystem.rightParticleSystem = skateParticles.GetComponent<ParticleSystem>();
-            spratleParticularSystem.leftParticleSystem = skatingR.GetComponent<ParticleSystem>();
+            // leftParticleSystem.
+            skateSparks.rightParticleSystem = skateParticles.GetComponent<ParticleSystem>();
+            skateSparks.leftParticleSystem = skatingL.GetComponent<ParticleSystem>();
 
             //add modelbase
             GameObject modelBase = new GameObject("ModelBase");
@@ -218,7 +217,7 @@ namespace Zeri
 
             CameraTargetParams cameraTargetParams = characterPrefab.GetComponent<CameraTargetParams>();
             // Camera framing is taken from the stock Commando prefab the body was cloned from.
-            cameraTargetParams.cameraParams = gameObject2.GetComponent<CameraTargetParams>().cameraParams;
+            cameraTargetParams.cameraParams = commandoBody.GetComponent<CameraTargetParams>().cameraParams;
             cameraTargetParams.cameraPivotTransform = null;
             cameraTargetParams.recoil = Vector2.zero;
             cameraTargetParams.dontRaycastToPivot = false;
@@ -253,9 +252,9 @@ namespace Zeri
                 });
             }
 
-            CharacterModel.RendererInfo[] rendererInfos2 = rendererInfos.ToArray();
+            CharacterModel.RendererInfo[] baseRendererInfos = rendererInfos.ToArray();
             characterModel.body = bodyComponent;
-            characterModel.baseRendererInfos = rendererInfos2;
+            characterModel.baseRendererInfos = baseRendererInfos;
             characterModel.autoPopulateLightInfos = true;
             characterModel.invisibilityCount = 0;
             characterModel.temporaryOverlays = new List<TemporaryOverlay>();
@@ -263,8 +262,8 @@ namespace Zeri
             // here.
             characterModel.mainSkinnedMeshRenderer = skinnedMeshRenderers[0];
 
-            GameObject gameObject = modelTransform.gameObject;
-            ModelSkinController modelSkinController = gameObject.AddComponent<ModelSkinController>();
+            GameObject model = modelTransform.gameObject;
+            ModelSkinController modelSkinController = model.AddComponent<ModelSkinController>();
 
             LanguageAPI.Add("ZERIBODY_DEFAULT_SKIN_NAME", "Withered Rose");
 
@@ -272,7 +271,7 @@ namespace Zeri
             // skin and the unskinned model show identical materials.
             modelSkinController.skins = new SkinDef[]
             {
-                LoadoutAPI.CreateNewSkinDef(Utils.CreateNewSkinDefInfo(skinnedMeshRenderers, gameObject, "ZERIBODY_DEFAULT_SKIN_NAME", "base", rendererInfos2))
+                LoadoutAPI.CreateNewSkinDef(Utils.CreateNewSkinDefInfo(skinnedMeshRenderers, model, "ZERIBODY_DEFAULT_SKIN_NAME", "base", baseRendererInfos))
             };
 
             HealthComponent healthComponent = characterPrefab.GetComponent<HealthComponent>();
@@ -298,10 +297,10 @@ namespace Zeri
             // component keeps its own value.
             characterPrefab.GetComponent<Rigidbody>().mass = 100f;
 
-            Collider[] componentsInChildren = zeri.GetComponentsInChildren<Collider>();
+            Collider[] colliders = zeri.GetComponentsInChildren<Collider>();
             HurtBoxGroup hurtBoxGroup = zeri.AddComponent<HurtBoxGroup>();
-            List<HurtBox> list = new List<HurtBox>();
-            foreach (Collider collider in componentsInChildren)
+            List<HurtBox> hurtBoxes = new List<HurtBox>();
+            foreach (Collider collider in colliders)
             {
                 // Every collider on the model becomes a hurtbox on the precise entity layer, owned
                 // by this body's HealthComponent and grouped under one HurtBoxGroup.
@@ -314,9 +313,9 @@ namespace Zeri
                 hurtBox.indexInGroup = 0;
                 hurtBoxGroup.mainHurtBox = hurtBox;
                 hurtBoxGroup.bullseyeCount = 1;
-                list.Add(hurtBox);
+                hurtBoxes.Add(hurtBox);
             }
-            hurtBoxGroup.hurtBoxes = list.ToArray();
+            hurtBoxGroup.hurtBoxes = hurtBoxes.ToArray();
 
             KinematicCharacterMotor kinematicCharacterMotor = MainPlugin.characterPrefab.GetComponent<KinematicCharacterMotor>();
             // Points the kinematic motor back at the reconfigured CharacterMotor so movement
@@ -385,10 +384,10 @@ namespace Zeri
 
 			// The AI master is a networked clone of the stock Commando AI with its body swapped,
 			// so it keeps that AI's behavior.
-			GameObject mastreObject = PrefabAPI.InstantiateClone(Prefabs.Load<GameObject>("RoR2/Base/Commando/CommandoMonsterMaster.prefab"), "ZeriMaster", true);
-			ContentAddition.AddMaster(mastreObject);
+			GameObject masterObject = PrefabAPI.InstantiateClone(Prefabs.Load<GameObject>("RoR2/Base/Commando/CommandoMonsterMaster.prefab"), "ZeriMaster", true);
+			ContentAddition.AddMaster(masterObject);
 
-			CharacterMaster masterComponent = mastreObject.GetComponent<CharacterMaster>();
+			CharacterMaster masterComponent = masterObject.GetComponent<CharacterMaster>();
 			masterComponent.bodyPrefab = MainPlugin.characterPrefab;
 		}
 
@@ -412,9 +411,9 @@ namespace Zeri
             // Removes the GenericSkills inherited from the cloned body before new ones are added;
             // DestroyImmediate is used so the removal happens right away rather than at frame end,
             // before the new skills are created.
-            foreach (GenericSkill obj in MainPlugin.characterPrefab.GetComponentsInChildren<GenericSkill>())
+            foreach (GenericSkill skill in MainPlugin.characterPrefab.GetComponentsInChildren<GenericSkill>())
 			{
-                UnityEngine.Object.DestroyImmediate(obj);
+                UnityEngine.Object.DestroyImmediate(skill);
 			}
 			PassiveSetup();
 			PrimarySetup();
@@ -425,20 +424,20 @@ namespace Zeri
 
 		private void PassiveSetup()
 		{
-				SkillLocator component = MainPlugin.characterPrefab.GetComponent<SkillLocator>();
+				SkillLocator skillLocator = MainPlugin.characterPrefab.GetComponent<SkillLocator>();
 				LanguageAPI.Add("ZERI_PASSIVE_NAME", "Living Battery");
 				LanguageAPI.Add("ZERI_PASSIVE_DESCRIPTION", "Zeri builds up <color=#d0a1f8>charge</color> while moving, and <color=#d0a1f8>10 charge</color> every time she casts <style=cIsDamage>Burst Fire</style>. At full charge, Zeri's next attack is empowered to Zap. Zap deals <style=cIsDamage>340% damage</style> to a targetted enemy, instantly killing them if their health is below <style=cIsDamage>15%</style>. Additionally, Zap <style=cIsHealing>steals</style> barrier as well as shield granting barrier instead.");
 
 				// The passive is display-only here; its charge behavior is handled elsewhere.
-				component.passiveSkill.enabled = true;
-				component.passiveSkill.skillNameToken = "ZERI_PASSIVE_NAME";
-				component.passiveSkill.skillDescriptionToken = "ZERI_PASSIVE_DESCRIPTION";
-				component.passiveSkill.icon = Assets.MainAssetBundle.LoadAsset<Sprite>("zerip");
+				skillLocator.passiveSkill.enabled = true;
+				skillLocator.passiveSkill.skillNameToken = "ZERI_PASSIVE_NAME";
+				skillLocator.passiveSkill.skillDescriptionToken = "ZERI_PASSIVE_DESCRIPTION";
+				skillLocator.passiveSkill.icon = Assets.MainAssetBundle.LoadAsset<Sprite>("zerip");
 		}
 
 		private void PrimarySetup()
 		{
-				SkillLocator component = characterPrefab.GetComponent<SkillLocator>();
+				SkillLocator skillLocator = characterPrefab.GetComponent<SkillLocator>();
 				LanguageAPI.Add("ZERI_M1", "Burst Fire");
 				LanguageAPI.Add("ZERI_M1_DESCRIPTION", "Zeri fires a burst of 7 rounds in the target direction that deal <style=cIsDamage>280% damage</style>.");
 
@@ -465,7 +464,7 @@ namespace Zeri
 				skillDef.skillNameToken = "ZERI_M1";
 
 				R2API.ContentAddition.AddSkillDef(skillDef);
-				component.primary = Utils.NewGenericSkill(characterPrefab, skillDef);
+				skillLocator.primary = Utils.NewGenericSkill(characterPrefab, skillDef);
 
 				LanguageAPI.Add("ZERI_M1_ZAP", "Zap");
 				LanguageAPI.Add("ZERI_M1_ZAP_DESCRIPTION", "Zap deals <style=cIsDamage>340% damage</style> to a targetted enemy, instantly killing them if their health is below <style=cIsDamage>15%</style>. Additionally, Zap <style=cIsHealing>steals</style> barrier as well as shield granting barrier instead.");
@@ -498,7 +497,7 @@ namespace Zeri
 
 		private void SecondarySetup()
 		{
-				SkillLocator component = characterPrefab.GetComponent<SkillLocator>();
+				SkillLocator skillLocator = characterPrefab.GetComponent<SkillLocator>();
 				LanguageAPI.Add("ZERI_M2", "Ultrashock Laser");
 				LanguageAPI.Add("ZERI_M2_DESCRIPTION", "Zeri fires an electric pulse in the target direction that deals <style=cIsDamage>500% damage</style> to the first enemy hit and <style=cIsDamage>slows</style>. If it hits terrain or is cast near terrain or enemies, it transforms into a large beam and deals <style=cIsDamage>critical</style> damage.");
 
@@ -525,12 +524,12 @@ namespace Zeri
 				skillDef.skillNameToken = "ZERI_M2";
 
 				R2API.ContentAddition.AddSkillDef(skillDef);
-				component.secondary = Utils.NewGenericSkill(characterPrefab, skillDef);
+				skillLocator.secondary = Utils.NewGenericSkill(characterPrefab, skillDef);
 		}
 
 		private void UtilitySetup()
 		{
-				SkillLocator component = characterPrefab.GetComponent<SkillLocator>();
+				SkillLocator skillLocator = characterPrefab.GetComponent<SkillLocator>();
 				LanguageAPI.Add("ZERI_UTIL", "Spark Surge");
 				LanguageAPI.Add("ZERI_UTIL_DESCRIPTION", "Zeri dashes in the target direction, going up any walls that don't have sharp angles. Press again to cancel. Zeri gains Spark Surge buff for <style=cIsUtility>5s</style>, refreshing during the dash, it makes <style=cIsDamage>Burst Fire</style> fire <style=cIsDamage>piercing</style> rounds, and <style=cIsDamage>Ultrashock Laser</style> will always fire beams instead.");
 
@@ -557,12 +556,12 @@ namespace Zeri
 				skillDef.skillNameToken = "ZERI_UTIL";
 				
 				R2API.ContentAddition.AddSkillDef(skillDef);
-				component.utility = Utils.NewGenericSkill(characterPrefab, skillDef);
+				skillLocator.utility = Utils.NewGenericSkill(characterPrefab, skillDef);
 		}
 
 		private void SpecialSetup()
 		{
-				SkillLocator component = characterPrefab.GetComponent<SkillLocator>();
+				SkillLocator skillLocator = characterPrefab.GetComponent<SkillLocator>();
 				LanguageAPI.Add("ZERI_OVERCHARGED_KEYWORD", "<style=cKeywordName>[OVERCHARGED]</style><style=cSub><style=cIsDamage>+30% attack speed</style>, <style=cIsDamage>+15% movement speed</style>.");
 				LanguageAPI.Add("ZERI_HYPERCHARGED_KEYWORD", "<style=cKeywordName>[HYPERCHARGED]</style><style=cSub><style=cIsDamage>+5% movement speed</style>. Stacks up to a minimum of 4 and a maximum of the player's <style=cIsDamage>level</style>.");
 				LanguageAPI.Add("ZERI_SPEC", "Lightning Crash");
@@ -594,7 +593,7 @@ namespace Zeri
 				skillDef.keywordTokens = new[] { "ZERI_OVERCHARGED_KEYWORD", "ZERI_HYPERCHARGED_KEYWORD" };
 
 				R2API.ContentAddition.AddSkillDef(skillDef);
-				component.special = Utils.NewGenericSkill(characterPrefab, skillDef);
+				skillLocator.special = Utils.NewGenericSkill(characterPrefab, skillDef);
 		}
     }
 }
