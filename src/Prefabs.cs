@@ -88,8 +88,8 @@ namespace Zeri
             ContentAddition.AddEffect(zapOrbEffect);
 
             var thorns = Assets.Load<Texture2D>("thorns");
-            var testMat = Load<Material>("RoR2/DLC1/VoidRaidCrab/matVoidRaidCrabTripleBeam1.mat");
-            var testMat2 = Load<Material>("RoR2/DLC1/VoidRaidCrab/matVoidRaidCrabTripleBeam2.mat");
+            var tripleBeamMat = Load<Material>("RoR2/DLC1/VoidRaidCrab/matVoidRaidCrabTripleBeam1.mat");
+            var tripleBeamMat2 = Load<Material>("RoR2/DLC1/VoidRaidCrab/matVoidRaidCrabTripleBeam2.mat");
             beamTracer = PrefabAPI.InstantiateClone(Load<GameObject>("RoR2/DLC1/VoidRaidCrab/TracerVoidRaidCrabTripleBeam.prefab"), "ZeriBeamTracer", false);
             // Moves the first child 18 units forward, matching the 18-unit maxTrack used when the
             // beam is fired in Secondary.
@@ -103,23 +103,23 @@ namespace Zeri
             beamTracer.GetComponent<DestroyOnTimer>().duration = 0.3f;
 
             var lasers = beamTracer.GetComponentsInChildren<ParticleSystemRenderer>();
-            var newLaser1Renderer = new Material(testMat);
-            newLaser1Renderer.SetTexture("_MainTex", thorns);
-            newLaser1Renderer.SetColor("_TintColor", new Color(0.682352948f, 0, 0.498039246f, 0.603921592f));
-            newLaser1Renderer.SetTexture("_RemapTex", Load<Texture2D>("RoR2/DLC1/Common/ColorRamps/texRampPortalVoid.png"));
-            newLaser1Renderer.SetTextureScale("_MainTex", new Vector2(0.5f,5));
-            newLaser1Renderer.SetFloat("_Boost", 15);
+            var laserMaterial = new Material(tripleBeamMat);
+            laserMaterial.SetTexture("_MainTex", thorns);
+            laserMaterial.SetColor("_TintColor", new Color(0.682352948f, 0, 0.498039246f, 0.603921592f));
+            laserMaterial.SetTexture("_RemapTex", Load<Texture2D>("RoR2/DLC1/Common/ColorRamps/texRampPortalVoid.png"));
+            laserMaterial.SetTextureScale("_MainTex", new Vector2(0.5f,5));
+            laserMaterial.SetFloat("_Boost", 15);
             // Copies the first laser material so texture, remap and scale carry over; only tint,
             // scale direction and boost change.
-            var newLaser2Renderer = new Material(newLaser1Renderer);
-            newLaser2Renderer.SetColor("_TintColor", new Color(1,1,1,0.741176486f));
+            var laserMaterial2 = new Material(laserMaterial);
+            laserMaterial2.SetColor("_TintColor", new Color(1,1,1,0.741176486f));
             // A negative texture scale makes this layer scroll the opposite way to the first, so
             // the two overlap without lining up.
-            newLaser2Renderer.SetTextureScale("_MainTex", new Vector2(-0.5f,-5));
-            newLaser2Renderer.SetFloat("_Boost", 20);
+            laserMaterial2.SetTextureScale("_MainTex", new Vector2(-0.5f,-5));
+            laserMaterial2.SetFloat("_Boost", 20);
             // Indexes follow the order of children in the source prefab; a change to that prefab
             // moves which renderer gets which material.
-            lasers[0].materials = new Material[]{newLaser1Renderer, newLaser1Renderer, newLaser2Renderer};
+            lasers[0].materials = new Material[]{laserMaterial, laserMaterial, laserMaterial2};
 
             var flower = new Material(Assets.Load<Material>("petal"));
             flower.color = new Color(0.498039246f, 0, 1);
@@ -159,19 +159,19 @@ namespace Zeri
             lines[1].widthMultiplier = 5;
             lines[1].textureMode = LineTextureMode.Stretch;
             lines[1].sortingOrder = 1;
-            var newLineRenderer = new Material(testMat);
-            newLineRenderer.SetTexture("_MainTex", thorns);
-            newLineRenderer.SetTextureScale("_MainTex", Vector2.one);
-            newLineRenderer.SetFloat("_AlphaBoost", 1.8f);
-            newLineRenderer.SetColor("_TintColor", Color.white);
-            var newLineRenderer2 = new Material(newLineRenderer);
-            newLineRenderer2.SetTextureScale("_MainTex", -Vector2.one);
-            newLineRenderer2.SetColor("_TintColor", new Color(0.2f,0,0.5647058f));
-            var newLineRenderer3 = new Material(testMat2);
-            newLineRenderer3.SetTexture("_MainTex", thorns);
-            newLineRenderer3.SetColor("_TintColor", new Color(1,0.305882365f,0));
-            newLineRenderer3.SetTextureScale("_MainTex", new Vector2(-1,1));
-            lines[1].materials = new Material[]{newLineRenderer, newLineRenderer2, newLineRenderer3};
+            var lineMaterial = new Material(tripleBeamMat);
+            lineMaterial.SetTexture("_MainTex", thorns);
+            lineMaterial.SetTextureScale("_MainTex", Vector2.one);
+            lineMaterial.SetFloat("_AlphaBoost", 1.8f);
+            lineMaterial.SetColor("_TintColor", Color.white);
+            var lineMaterial2 = new Material(lineMaterial);
+            lineMaterial2.SetTextureScale("_MainTex", -Vector2.one);
+            lineMaterial2.SetColor("_TintColor", new Color(0.2f,0,0.5647058f));
+            var lineMaterial3 = new Material(tripleBeamMat2);
+            lineMaterial3.SetTexture("_MainTex", thorns);
+            lineMaterial3.SetColor("_TintColor", new Color(1,0.305882365f,0));
+            lineMaterial3.SetTextureScale("_MainTex", new Vector2(-1,1));
+            lines[1].materials = new Material[]{lineMaterial, lineMaterial2, lineMaterial3};
             // -1 is passed as the duration so the prefab's DestroyOnTimer, set to 0.3 seconds
             // above, decides the lifetime.
             beamTracer.RegisterEffect(-1, "Play_Zeri_W_Beam");
@@ -199,23 +199,23 @@ namespace Zeri
             ContentAddition.AddEffect(tracer);
             // Copied from the already modified tracerLaser, so it keeps the boost of 5 and only
             // the colour ramp changes.
-            var receivingGateway = UnityEngine.Object.Instantiate(tracerLaser);
-            receivingGateway.SetTexture("_RemapTex", Load<Texture2D>("RoR2/Base/Common/ColorRamps/texRampGateway.png"));
+            var tracerLaserEmp = UnityEngine.Object.Instantiate(tracerLaser);
+            tracerLaserEmp.SetTexture("_RemapTex", Load<Texture2D>("RoR2/Base/Common/ColorRamps/texRampGateway.png"));
             // Cloned after the tracer is fully set up, so the empowered tracer starts with every
             // change above.
             tracerEmp = PrefabAPI.InstantiateClone(tracer, "ZeriTracerEmp", false);
             var empLasers = tracerEmp.GetComponentsInChildren<LineRenderer>();
-            empLasers[0].material = receivingGateway;
+            empLasers[0].material = tracerLaserEmp;
             empLasers[0].widthMultiplier = 1;
             empLasers[1].widthMultiplier = 1;
             ContentAddition.AddEffect(tracerEmp);
 
             projectileGhost = PrefabAPI.InstantiateClone(Assets.Load<GameObject>("beamProjectile"), "ZeriProjectileGhost", false);
             projectileGhost.AddComponent<ProjectileGhostController>();
-            var scale = projectileGhost.transform.GetChild(0).gameObject;
+            var ghostModel = projectileGhost.transform.GetChild(0).gameObject;
             // The ghost's first child spins at 1440 per unit time about Z and is scaled by 0.05.
-            Utils.AddRotationComponent(scale, 1440, Rewired.ComponentControls.Effects.RotateAroundAxis.RotationAxis.Z_AXIS);
-            Utils.AddScaleComponent(scale, 0.05f);
+            Utils.AddRotationComponent(ghostModel, 1440, Rewired.ComponentControls.Effects.RotateAroundAxis.RotationAxis.Z_AXIS);
+            Utils.AddScaleComponent(ghostModel, 0.05f);
 
             // The only clone here registered for networking, because projectiles are spawned by
             // the server and copied to clients.
