@@ -6,10 +6,10 @@ namespace Zeri
 {
     internal class CharacterMain : GenericCharacterMain {
         private EntityStateMachine slide;
-        private Texture2D t;
+        private Texture2D thorns;
         public override void OnEnter()  {
             base.OnEnter();
-            this.t = Assets.Load<Texture2D>("thorns");
+            this.thorns = Assets.Load<Texture2D>("thorns");
      
             // Looks up the extra state machine by its custom name; if none exists, slide is null
             // and jumping works as usual.
@@ -21,7 +21,7 @@ namespace Zeri
         }
         public override void ProcessJump()  {
             // Jumping is blocked while the Slide machine is running the Utility state.
-            if (slide && slide.state is Utility u){ }
+            if (slide && slide.state is Utility){ }
             else base.ProcessJump();
         }
     }

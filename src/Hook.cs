@@ -55,7 +55,7 @@ namespace Zeri
 
             // Chained hits carry the Rings proc, which stops a death-damage hit from starting
             // another chain.
-            if ((!!damageInfo.attacker && !!damageInfo.attacker.GetComponent<ZeriBehaviour>() && executeDMGType) || (deathDamage && !!damageInfo.attacker && !damageInfo.procChainMask.HasProc(ProcType.Rings)))
+            if ((damageInfo.attacker && damageInfo.attacker.GetComponent<ZeriBehaviour>() && executeDMGType) || (deathDamage && damageInfo.attacker && !damageInfo.procChainMask.HasProc(ProcType.Rings)))
             {
                 damageInfo.damageType &= ~DamageType.IgniteOnHit;
 
@@ -78,19 +78,17 @@ namespace Zeri
                     }
 
                     int bounces = 3;
-                    int maggotCount = body.inventory.GetItemCount(RoR2.DLC1Content.Items.EquipmentMagazineVoid);
-                    if (maggotCount > 0)
+                    int magazineCount = body.inventory.GetItemCount(RoR2.DLC1Content.Items.EquipmentMagazineVoid);
+                    if (magazineCount > 0)
                     {
                         // One void magazine adds 2 bounces, and each further one adds 1: 3
                         // magazines give 3+2+2 = 7.
-                        bounces += 2 + (maggotCount - 1);
+                        bounces += 2 + (magazineCount - 1);
                     }
 
                     // The hit's damage is divided across the bounces, so 300 damage over 3 bounces
                     // is 100 per jump.
                     float dmg = damageInfo.damage / bounces;
-
-                    TeamIndex teamIndex = body.teamComponent.teamIndex;
 
                     ZapOrb orb = new ZapOrb
                     {
@@ -98,7 +96,7 @@ namespace Zeri
                         damageValue = dmg,
                         isCrit = damageInfo.crit,
                         bouncesRemaining = bounces,
-                        teamIndex = teamIndex,
+                        teamIndex = body.teamComponent.teamIndex,
                         attacker = damageInfo.attacker,
                         bouncedObjects = new List<HealthComponent>() { self },
                         procChainMask = damageInfo.procChainMask,

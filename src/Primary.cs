@@ -66,7 +66,6 @@ namespace Zeri
             float recoilAmount = 0.8f;
             base.AddRecoil(-1f * recoilAmount, -1.5f * recoilAmount, -0.25f * recoilAmount, 0.25f * recoilAmount);
             Ray aimRay = GetAimRay();
-            if (isAuthority) {
             new BulletAttack {
                 // With dash, shots pass through enemies and only world geometry stops them;
                 // otherwise the first body hit stops them.
@@ -78,7 +77,7 @@ namespace Zeri
                 aimVector = aimRay.direction,
                 minSpread = 0f,
                 maxSpread = 0.4f,
-                bulletCount = (uint)1,
+                bulletCount = 1,
                 damage = damageStat * damageCoefficient,
                 force = 155f,
                 tracerEffectPrefab = (hasDash||hasUlt)?Prefabs.tracerEmp:Prefabs.tracer,
@@ -90,7 +89,7 @@ namespace Zeri
                 smartCollision = true,
                 damageType = base.characterBody.HasBuff(Prefabs.ult) ? DamageType.IgniteOnHit : DamageType.Generic,
             }.Fire();
-            }}
+            }
         }
         public override void OnExit()
         {

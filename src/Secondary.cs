@@ -46,11 +46,11 @@ namespace Zeri
             this.FindModelChild("beamEffect").GetComponent<ParticleSystem>().Play(true);
             float maxTrack = 18;
             Ray aimRay = GetAimRay();
-			float num2 = 0f;
+			float extraDistance = 0f;
 			// A beam fires under the Spark Surge buff or when the adjusted aim ray hits something within 18
-			// units, with the camera offset num2 added to that range; anything farther gets the
+			// units, with the camera offset extraDistance added to that range; anything farther gets the
 			// projectile.
-			if (hasDash || Physics.Raycast(CameraRigController.ModifyAimRayIfApplicable(aimRay, base.gameObject, out num2), out var hitInfo, maxTrack + num2, (int)LayerIndex.entityPrecise.mask | (int)LayerIndex.world.mask))
+			if (hasDash || Physics.Raycast(CameraRigController.ModifyAimRayIfApplicable(aimRay, base.gameObject, out extraDistance), out var hitInfo, maxTrack + extraDistance, LayerIndex.entityPrecise.mask | LayerIndex.world.mask))
 			{
 				if (isAuthority) {
                     new BulletAttack {

@@ -51,24 +51,24 @@ namespace Zeri
             AkSoundEngine.PostEvent(Sounds.Play_Zeri_Zap_Hit, target.gameObject);
             var tip = FindModelChild("handMuzzle");
             if (NetworkServer.active) {
-            ZapOrb zap2 = new ZapOrb();
-            zap2.startTransform = tip;
-            zap2.origin = tip.position;
-            zap2.isCrit = RollCrit();
+            ZapOrb orb = new ZapOrb();
+            orb.startTransform = tip;
+            orb.origin = tip.position;
+            orb.isCrit = RollCrit();
             // Zero bounces: the orb hits the target only; listing the target in bouncedObjects
             // stops it from counting again.
-            zap2.bouncesRemaining =  0;
-            zap2.damageValue = damageStat * this.damageCoefficient;
-            zap2.bouncedObjects = new List<HealthComponent>() { target.healthComponent };
-            zap2.teamIndex = base.teamComponent.teamIndex;
-            zap2.attacker = base.gameObject;
-            zap2.procChainMask = default(ProcChainMask);
-            zap2.procCoefficient = 1f;
-            zap2.damageColorIndex = DamageColorIndex.WeakPoint;
-            zap2.damageType = DamageType.IgniteOnHit | DamageType.BypassBlock;
-            zap2.range = 20;
-            zap2.target =target;
-            OrbManager.instance.AddOrb(zap2);
+            orb.bouncesRemaining =  0;
+            orb.damageValue = damageStat * this.damageCoefficient;
+            orb.bouncedObjects = new List<HealthComponent>() { target.healthComponent };
+            orb.teamIndex = base.teamComponent.teamIndex;
+            orb.attacker = base.gameObject;
+            orb.procChainMask = default(ProcChainMask);
+            orb.procCoefficient = 1f;
+            orb.damageColorIndex = DamageColorIndex.WeakPoint;
+            orb.damageType = DamageType.IgniteOnHit | DamageType.BypassBlock;
+            orb.range = 20;
+            orb.target =target;
+            OrbManager.instance.AddOrb(orb);
            
 
             }}

@@ -48,11 +48,11 @@ namespace Zeri
         {
             // Once full, further charge is ignored, so the override and gain sound fire only once
             // per fill.
-            if (chargeValue >= 1) return;
+            if (chargeValue >= maxChargeValue) return;
 
-            if (value + chargeValue >= 1)
+            if (value + chargeValue >= maxChargeValue)
             {
-                chargeValue = 1f;
+                chargeValue = maxChargeValue;
 
                 if (zap && body)
                 {
@@ -107,12 +107,12 @@ namespace Zeri
                 {
                     // The animator's ultSpeed of 1 mirrors the ult buff set further down, so skate
                     // sparks also show during the ult.
-                    var local = body.isSprinting || dashing || animator.GetFloat("ultSpeed") == 1;
+                    var skating = body.isSprinting || dashing || animator.GetFloat("ultSpeed") == 1;
 
-                    skate.leftParticleSystem.gameObject.SetActive(local);
-                    skate.rightParticleSystem.gameObject.SetActive(local);
+                    skate.leftParticleSystem.gameObject.SetActive(skating);
+                    skate.rightParticleSystem.gameObject.SetActive(skating);
 
-                    skate.enabled = local;
+                    skate.enabled = skating;
                 }
 
                 // On the frame the animator is found, the ultSpeed update waits until the next
@@ -123,8 +123,7 @@ namespace Zeri
                 }
                 else if (animator)
                 {
-                    bool hasBuff = body.HasBuff(Prefabs.ult);
-                    animator.SetFloat("ultSpeed", hasBuff ? 1 : 0);
+                    animator.SetFloat("ultSpeed", body.HasBuff(Prefabs.ult) ? 1 : 0);
                 }
 
                 if (!skillLocator)
@@ -241,9 +240,7 @@ namespace Zeri
                                     if (barImages[i] == barImages[3])
                                     {
                                         barImage = barImages[i];
-                                        // The RGB bytes 208, 161, 248 are converted to Unity's
-                                        // 0..1 color range.
-                                        barImage.color = new Color(208f/255, 161f/255, 248f/255);
+                                        barImage.color = MainPlugin.characterColor;
 
                                         barImage.type = Image.Type.Filled;
                                         barImage.fillMethod = Image.FillMethod.Horizontal;

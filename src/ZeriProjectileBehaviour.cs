@@ -23,7 +23,7 @@ namespace Zeri
         public void OnProjectileImpact(ProjectileImpactInfo impactInfo)
         {
             Collider collider = impactInfo.collider;
-            if ((bool)collider && !collider.GetComponent<HurtBox>())
+            if (collider && !collider.GetComponent<HurtBox>())
             {
                 float distance = 180f;
 
